@@ -1,0 +1,36 @@
+using System;
+using  Messenger;
+
+/// <summary>
+/// Forwards messages to the shared messenger. The lock is static, so sends from every dispatcher
+/// instance run one at a time.
+/// </summary>
+public class MessageDispatcher : IDisposable
+{
+    private IMessenger m_messenger;
+    private DispatchMessageDelegate m_pDispatchMessageDelegate;
+    private System.Runtime.InteropServices.GCHandle m_hDispatchMessageDelegateHandle;
+    private static Object m_dispatcherLocker = new Object();
+    public void DispatchMessage(MessageBase message)
+    {
+        System.Threading.Monitor.Enter(m_dispatcherLocker);
+        // With no messenger set, the message is dropped.
+        if (m_messenger != null)
+        {
+            // Passes the runtime type, not the declared MessageBase, so the message goes to
+            // receivers registered for the concrete type.
+            m_messenger.Send(message, message.GetType());
+        }
+        System.Threading.Monitor.Exit(m_dispatcherLocker);
+    }
+    #region IDisposable 成员
+    protected virtual void Dispose(bool disposing)
+    {
+    }
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+    #endregion
+}

@@ -1,0 +1,65 @@
+using System;
+using System.Text;
+
+ 
+	unsafe class StringConverter
+	{
+		public static unsafe string ToCSharpString(std.cj* src)
+		{
+			char* ptr = (char*)src;
+			// When the 32-bit value at byte offset 20 is above 7, the first field holds the
+			// address of the characters. Otherwise the characters are stored inline.
+			if (*(uint*)((byte*)src + 20) > 7u)
+			{
+				ptr = (char*)(*(int*)src);
+			}
+			return new string(ptr);
+		}
+		public static unsafe string ToCSharpString(std.ci* src, UInt32 codePage)
+		{
+			UInt32 id = *(uint*)((byte*)src + 16);
+			// A zero length returns an empty string without reading the source.
+			if (id == 0u)
+			{
+				return "";
+			}
+			int num= Convert.ToInt32(id);
+			byte[] buff = new byte[num];
+			int pos = 0;
+			if(0 < num)
+			{
+			 std.ci* ptmp= (std.ci*)((byte*)src + 0x14);
+			 byte* pbyte = null;
+			 do
+			 {
+				// The storage location is checked again for every byte, using the value at offset
+				// 0x14 against 0xF.
+				pbyte = (byte*)src;
+				if (*(uint*)ptmp > 0xFu)
+				{
+					pbyte = (byte*)*(int*)src;
+				}
+				buff[pos] = *(pbyte+pos);
+				pos++;
+			 }while(pos<num);
+		  }
+			string stmp = "";
+			// Only code pages 0 (ASCII), 65000 (UTF-7) and 65001 (UTF-8) are supported. For
+			// example, 936 throws.
+			switch (codePage)
+			{
+				case 0:
+					stmp = Encoding.ASCII.GetString(buff);
+					break;
+				case 65000:
+					stmp = Encoding.UTF7.GetString(buff);
+					break;
+				case 65001:
+					stmp = Encoding.UTF8.GetString(buff);
+					break;
+				default:
+					throw new Exception("编码转换未实现");
+			}
+			return stmp;
+		}
+	}
