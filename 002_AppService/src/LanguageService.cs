@@ -1,6 +1,6 @@
 namespace AppService
 {
-    using AppService.Helper;
+    using global::AppService.Helper;
     using System;
     using System.Collections;
     using System.Collections.Generic;
