@@ -11,6 +11,19 @@ public class MessageDispatcher : IDisposable
     private DispatchMessageDelegate m_pDispatchMessageDelegate;
     private System.Runtime.InteropServices.GCHandle m_hDispatchMessageDelegateHandle;
     private static Object m_dispatcherLocker = new Object();
+    public MessageDispatcher(IMessenger messenger)
+    {
+        m_messenger = messenger;
+        m_pDispatchMessageDelegate = new DispatchMessageDelegate(DispatchMessage);
+        m_hDispatchMessageDelegateHandle = System.Runtime.InteropServices.GCHandle.Alloc(m_pDispatchMessageDelegate);
+    }
+    /// <summary>
+    /// The delegate bound to DispatchMessage, kept alive for native callers until Dispose.
+    /// </summary>
+    public DispatchMessageDelegate DispatchMessageDelegate
+    {
+        get { return m_pDispatchMessageDelegate; }
+    }
     public void DispatchMessage(MessageBase message)
     {
         System.Threading.Monitor.Enter(m_dispatcherLocker);
@@ -26,6 +39,10 @@ public class MessageDispatcher : IDisposable
     #region IDisposable 成员
     protected virtual void Dispose(bool disposing)
     {
+        if (m_hDispatchMessageDelegateHandle.IsAllocated)
+        {
+            m_hDispatchMessageDelegateHandle.Free();
+        }
     }
     public void Dispose()
     {
