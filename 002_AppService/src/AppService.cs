@@ -96,18 +96,18 @@ namespace AppService
             var appConfigHelper = new AppConfigHelper(mConfigPath);
 
             // The version comes from the entry executable, but the version ID is the last-write
-            // date of this library's file, formatted with the current culture.
+            // date of this library's file, as its digits (yyyyMMdd), which WebLogInfo reads as a number.
             var version = Assembly.GetEntryAssembly().GetName().Version.ToString();
             var versionName = appConfigHelper.ReadConfig("VersionName");
             var productID = appConfigHelper.ReadConfig("ProductID");
             var buildTime = appConfigHelper.ReadConfig("BuildTime");
             var siteID = appConfigHelper.ReadConfig("SiteID");
             
-            var versionID = File.GetLastWriteTime(GetType().Assembly.Location).ToShortDateString();
+            var versionID = File.GetLastWriteTime(GetType().Assembly.Location).ToString("yyyyMMdd");
 
             var name = appConfigHelper.ReadConfig("Name");
 
-            mAppConfig = new AppConfig(version, buildTime, versionName, productID, siteID, versionID, name);
+            mAppConfig = new AppConfig(version, versionName, productID, siteID, versionID, buildTime, name);
         }
 
         public AppConfig  AppConfig => mAppConfig;
