@@ -31,7 +31,7 @@ namespace Messenger
 
     public class Messenger : IMessenger
     {
-        private readonly List<Tuple<Type, object, object, Delegate>> _registrations = new List<Tuple<Type, object, object, Delegate>>();
+        private readonly List<Tuple<Type, object, Delegate>> _registrations = new List<Tuple<Type, object, Delegate>>();
 
         public static Messenger Default { get; } = new Messenger();
 
@@ -50,7 +50,7 @@ namespace Messenger
         {
             lock (_registrations)
             {
-                _registrations.Add(Tuple.Create(typeof(TMessage), recipient, token, (Delegate)action));
+                _registrations.Add(Tuple.Create(typeof(TMessage), token, (Delegate)action));
             }
         }
 
@@ -59,8 +59,8 @@ namespace Messenger
             List<Action<TMessage>> actions;
             lock (_registrations)
             {
-                actions = _registrations.Where(r => r.Item1 == typeof(TMessage) && Equals(r.Item3, token))
-                    .Select(r => (Action<TMessage>)r.Item4).ToList();
+                actions = _registrations.Where(r => r.Item1 == typeof(TMessage) && Equals(r.Item2, token))
+                    .Select(r => (Action<TMessage>)r.Item3).ToList();
             }
             foreach (var action in actions)
             {
