@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 using DllWrapper.Weblog;
 
 namespace AppService
@@ -35,6 +36,7 @@ namespace AppService
         public WebLogService()
         {
             _webLog = new WeblogWrapper();
+            Task.Factory.StartNew(() => SendQueuedUserLogs(_cts.Token), TaskCreationOptions.LongRunning);
         }
 
         public WeblogWrapper WebLog
@@ -48,12 +50,15 @@ namespace AppService
         }
 
         /// <summary>
-        /// Only queues the entry; nothing here sends it, so this returns at once and reports no
-        /// result.
+        /// Only queues the entry and returns at once; the sender started in the constructor sends
+        /// it through AddUserLogWithResult, so no result is reported.
         /// </summary>
         public void AddUserLog(WebLogInfo logInfo)
         {
-            _queueUserLog.Enqueue(logInfo);
+            lock (_queueUserLog)
+            {
+                _queueUserLog.Enqueue(logInfo);
+            }
         }
 
         /// <summary>
@@ -75,8 +80,8 @@ namespace AppService
         }
 
         /// <summary>
-        /// Only cancels the token source; the native wrapper and any queued entries are left as
-        /// they are.
+        /// Only cancels the token source, which stops the sender; the native wrapper and any entries
+        /// still queued are left as they are.
         /// </summary>
         public void Dispose()
         {
@@ -98,6 +103,24 @@ namespace AppService
                     break;
 
                 retry++;
+            }
+        }
+
+        private void SendQueuedUserLogs(CancellationToken token)
+        {
+            while (!token.IsCancellationRequested)
+            {
+                WebLogInfo logInfo = null;
+                lock (_queueUserLog)
+                {
+                    if (_queueUserLog.Count > 0)
+                        logInfo = _queueUserLog.Dequeue();
+                }
+
+                if (logInfo != null)
+                    AddUserLogWithResult(logInfo);
+                else
+                    token.WaitHandle.WaitOne(200);
             }
         }
 
