@@ -8,6 +8,8 @@ using Xunit;
 
 public class WebLogServiceTests
 {
+    private static readonly string log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Weblog", "weblog.log");
+
     [Fact]
     public void SendGAReport_leaves_one_record_with_the_values_given()
     {
@@ -15,7 +17,6 @@ public class WebLogServiceTests
 
         new AppService.AppService().GetWebLogService().SendGAReport(operation, "Product", "1.2.3", "Install", "Click", "Done", "Win10");
 
-        var log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Weblog", "weblog.log");
         var record = Assert.Single(File.ReadAllLines(log), line => line.Contains(operation));
         Assert.EndsWith(string.Join("\t", operation, "Product", "1.2.3", "Install", "Click", "Done", "Win10"), record);
     }
@@ -32,7 +33,6 @@ public class WebLogServiceTests
 
         appService.GetWebLogService().AddUserLog(new AppService.WebLogInfo((UserOperation)7, email, appService));
 
-        var log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Weblog", "weblog.log");
         string[] record = null;
         for (var wait = 0; record == null && wait < 50; wait++, Thread.Sleep(100))
             if (File.Exists(log))
