@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Messenger;
 using Xunit;
 
@@ -50,6 +51,22 @@ public class MessagesTests
 
         Assert.Same(message, Assert.Single(pings));
         Assert.Empty(logs);
+    }
+
+    [Fact]
+    public void A_receiver_that_throws_does_not_hold_up_later_dispatches()
+    {
+        Messenger.Messenger.Reset();
+        Messenger.Messenger.Default.Register<MessageBase>(this, typeof(PingMessage), m => { throw new InvalidOperationException("receiver failed"); });
+        var logs = Receive(typeof(LoggerMessage));
+
+        using (var dispatcher = new MessageDispatcher(Messenger.Messenger.Default))
+        {
+            Assert.Throws<InvalidOperationException>(() => dispatcher.DispatchMessage(new PingMessage()));
+            Assert.True(Task.Run(() => dispatcher.DispatchMessage(new LoggerMessage("later"))).Wait(5000));
+        }
+
+        Assert.Single(logs);
     }
 
     [Fact]

@@ -27,14 +27,20 @@ public class MessageDispatcher : IDisposable
     public void DispatchMessage(MessageBase message)
     {
         System.Threading.Monitor.Enter(m_dispatcherLocker);
-        // With no messenger set, the message is dropped.
-        if (m_messenger != null)
+        try
         {
-            // Passes the runtime type, not the declared MessageBase, so the message goes to
-            // receivers registered for the concrete type.
-            m_messenger.Send(message, message.GetType());
+            // With no messenger set, the message is dropped.
+            if (m_messenger != null)
+            {
+                // Passes the runtime type, not the declared MessageBase, so the message goes to
+                // receivers registered for the concrete type.
+                m_messenger.Send(message, message.GetType());
+            }
         }
-        System.Threading.Monitor.Exit(m_dispatcherLocker);
+        finally
+        {
+            System.Threading.Monitor.Exit(m_dispatcherLocker);
+        }
     }
     #region IDisposable 成员
     protected virtual void Dispose(bool disposing)
