@@ -44,7 +44,9 @@ public class HelperTests : IDisposable
         Assert.Equal(1112, pid.GetPid("IT", "en"));
         Assert.Equal(1085, pid.GetPid("us", "ko"));
         Assert.Equal("https://product.example/purchase.html", linker.GetLinkString("jp", "ja-JP", LinkType.Purchase));
-        Assert.Throws<KeyNotFoundException>(() => linker.GetLinkString("us", "en", LinkType.Home));
+        Assert.Equal("http://www.vendor.example/registered.html?pid=1141", linker.GetLinkString("jp", "ko-KR", LinkType.ThanksForRegister));
+        foreach (LinkType linkType in Enum.GetValues(typeof(LinkType)))
+            Assert.StartsWith("http", linker.GetLinkString("us", "en", linkType));
         Assert.Equal("https://jp.product.example", linker.GetShowHomeAddress("JP", "ja-JP"));
         Assert.Equal("https://jp.product.example/en", linker.GetShowHomeAddress("jp", "de"));
         Assert.Equal("http://cn.product.example/index.html", linker.GetShowHomeAddress("cn", "ja"));
@@ -97,6 +99,9 @@ public class HelperTests : IDisposable
         Assert.Equal(2, back.Count);
         Assert.Throws<FileNotFoundException>(() => JsonHelper<Sample>.JsonToObject(Path.Combine(folder, "none.json")));
         Assert.ThrowsAny<JsonException>(() => JsonHelper<Sample>.JsonToObject(new MemoryStream(Encoding.UTF8.GetBytes("{\"Name\":"))));
+        var loop = new List<object>();
+        loop.Add(loop);
+        Assert.ThrowsAny<JsonException>(() => JsonHelper<List<object>>.ObjectToJson(loop, Path.Combine(folder, "loop.json")));
     }
 
     [Fact]
@@ -138,6 +143,7 @@ public class HelperTests : IDisposable
         Assert.True(RegistryHelper.IsRegistryExist(Registry.CurrentUser, root, "language"));
         RegistryHelper.DeleteRegist(Registry.CurrentUser, root, "language");
         Assert.False(RegistryHelper.IsRegistryExist(Registry.CurrentUser, root, "language"));
+        RegistryHelper.DeleteRegist(Registry.CurrentUser, root + @"\missing", "language");
         Registry.CurrentUser.DeleteSubKeyTree(root);
     }
 

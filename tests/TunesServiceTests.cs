@@ -34,7 +34,10 @@ public class TunesServiceTests
             Assert.Equal(TunesEnvResult.NotReady, service.IsReadyForConnection());
             Assert.Equal(1, ready);
 
+            // The installer goes into a folder that also holds a file of the user's.
             var installer = NewInstallerPath();
+            var userFile = Path.Combine(Directory.CreateDirectory(Path.GetDirectoryName(installer)).FullName, "notes.txt");
+            File.WriteAllText(userFile, "kept");
             service.Start(installer);
             Assert.True(ended.Wait(30000));
             Assert.Equal(iTunesInstallState.Completed, service.State);
@@ -42,7 +45,9 @@ public class TunesServiceTests
             Assert.Equal(2, ready);
             Assert.Contains(0.4, progress);
             Assert.True(progress.Last() > 0.4);
-            Assert.True(SpinWait.SpinUntil(() => !Directory.Exists(Path.GetDirectoryName(installer)), 5000));
+            Assert.True(SpinWait.SpinUntil(() => !File.Exists(installer) && !Directory.Exists(Path.ChangeExtension(installer, null)), 5000));
+            Assert.Equal("kept", File.ReadAllText(userFile));
+            Directory.Delete(Path.GetDirectoryName(installer), true);
             Assert.Equal(TunesEnvResult.Ready, service.IsReadyForConnection());
 
             ended.Reset();

@@ -161,8 +161,8 @@ namespace AppService
             DispatcherHelper.CheckBeginInvokeOnUI(() =>
             {
                 var result = OkMessageDialog2.FailedShowMessage(
-                    String.Format(languageService.GetString("CrashReporter_Message"), mAppConfig.Name),
-                    mAppConfig.Name);
+                    String.Format(languageService.GetString("CrashReporter_Message"), mAppConfig?.Name),
+                    mAppConfig?.Name);
             });
 
             // Reports name the innermost exception, since an outer wrapper's TargetSite would
@@ -229,7 +229,8 @@ namespace AppService
             {
                 lock (TunesLock)
                 {
-                    mTunesService = new TunesService();
+                    if (mTunesService == null)
+                        mTunesService = new TunesService();
                 }
             }
             return mTunesService;
@@ -241,7 +242,8 @@ namespace AppService
             {
                 lock (RegisterLock)
                 {
-                    mRegisterService = new RegisterService();
+                    if (mRegisterService == null)
+                        mRegisterService = new RegisterService();
                 }
             }
             return mRegisterService;
@@ -253,7 +255,8 @@ namespace AppService
             {
                 lock (WebLogLock)
                 {
-                    mWebLogService = new WebLogService();
+                    if (mWebLogService == null)
+                        mWebLogService = new WebLogService();
                 }
             }
             return mWebLogService;
@@ -265,7 +268,8 @@ namespace AppService
             {
                 lock (LinkerLock)
                 {
-                    mLinkerService = new LinkerService();
+                    if (mLinkerService == null)
+                        mLinkerService = new LinkerService();
                 }
             }
             return mLinkerService;
@@ -277,7 +281,8 @@ namespace AppService
             {
                 lock (LanguageLock)
                 {
-                    mLanguageService = new LanguageService();
+                    if (mLanguageService == null)
+                        mLanguageService = new LanguageService();
                 }
             }
             return mLanguageService;

@@ -13,7 +13,8 @@ namespace AppService
 
         public void InitBaseLinks()
         {
-            baseLinks[LinkType.ThanksForRegister] = "http://www.vendor.example/registered.html?pid=1085";
+            baseLinks[LinkType.Home] = "http://www.product.example";
+            baseLinks[LinkType.ThanksForRegister] = "http://www.vendor.example/registered.html?pid={0}";
             baseLinks[LinkType.Product] = "http://www.product.example/";
             baseLinks[LinkType.Purchase] = "https://product.example/purchase.html";
             baseLinks[LinkType.Support] = "http://www.product.example/contact-support.html";
@@ -26,6 +27,9 @@ namespace AppService
             baseLinks[LinkType._4uKey_Download] = "http://www.product.example/iphone-passcode-unlocker-mac-win-download.html";
             baseLinks[LinkType.Feedback] = "http://www.product.example/contact-support.html";
             baseLinks[LinkType.ExportCsvGuide] = "http://www.product.example/uploads/export-device-info-to-csv.pdf"; 
+            baseLinks[LinkType.Facebook] = "https://www.facebook.com/product.example";
+            baseLinks[LinkType.ReiBoot_Guide] = "http://www.product.example/guide/reiboot.html";
+            baseLinks[LinkType.Install] = "http://www.product.example/guide/install.html";
         }
 
         /// <summary>
@@ -79,8 +83,8 @@ namespace AppService
             string language = languageName;
             int pid = GetPid(site, language);
 
-            // The pid is inserted only where the base link contains a {0} placeholder. A link type
-            // with no entry in baseLinks throws KeyNotFoundException.
+            // The pid is inserted only where the base link contains a {0} placeholder. Every link
+            // type has an entry in baseLinks.
             return string.Format(baseLinks[linkType], pid);
         }
 

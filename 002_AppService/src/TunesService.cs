@@ -215,13 +215,12 @@ namespace AppService
                 // The target folder is created here, before the wrapper writes the installer into
                 // it.
                 OnStarted();
+                this.State = iTunesInstallState.Downloading;
                 if (Download(filePath) != 0)
                 {
                     OnFailed(iTunesError.Error_Download);
                     return;
                 }
-
-                this.State = iTunesInstallState.Downloading;
 
                 // 安装
                 this.State = iTunesInstallState.Installing;
@@ -233,7 +232,8 @@ namespace AppService
                 {
                     OnFailed(iTunesError.Error_Install);
                 }
-            });
+            }).ContinueWith(t => OnFailed(State == iTunesInstallState.Installing ? iTunesError.Error_Install : iTunesError.Error_Download),
+                TaskContinuationOptions.OnlyOnFaulted);
         }
 
 
@@ -273,7 +273,7 @@ namespace AppService
             }
             else if (progressMax <= 0.9)
             {
-                subProgress = subProgress + 0.00005 <= 0.1 ? subProgress + 0.000025 : 0.1;
+                subProgress = subProgress + 0.000025 <= 0.1 ? subProgress + 0.000025 : 0.1;
             }
             else
             {
@@ -298,11 +298,15 @@ namespace AppService
             this.State = iTunesInstallState.Completed;
             iTunesInstallCompletedEvent?.Invoke(this, new EventArgs());
 
-            // This deletes the whole folder that held the installer, including any extracted
-            // files. Failures are ignored so that completion still stands.
-            var folderPath = Path.GetDirectoryName(filePath);
+            // The default temp folder is deleted whole. A path given to Start may share its folder
+            // with other files, so there only the installer and the folder it was unpacked into
+            // are deleted. Failures are ignored so that completion still stands.
+            var folderPath = filePath == tempFilePath ? Path.GetDirectoryName(filePath)
+                : Path.Combine(Path.GetDirectoryName(filePath), Path.GetFileNameWithoutExtension(filePath));
             try
             {
+                if (filePath != tempFilePath)
+                    File.Delete(filePath);
                 if (Directory.Exists(folderPath))
                 {
                     Directory.Delete(folderPath, true);

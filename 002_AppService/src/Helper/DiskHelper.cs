@@ -16,7 +16,7 @@ namespace AppService.Helper
             for (i = 0; i < drives.Length; i++)
             {
                 DriveInfo drive = drives[i];
-                if (drive.Name == str_HardDiskName)
+                if (string.Equals(drive.Name, str_HardDiskName, StringComparison.OrdinalIgnoreCase))
                 {
                     freeSpace = drive.TotalFreeSpace;//获取指定驱动器的剩余空间总大小(单位为B) 
                     break;

@@ -19,7 +19,7 @@ namespace AppService.Helper
         public static void ObjectToJson(T obj, string fileName)
         {
             // This creates or overwrites the file before serialization. If serialization fails,
-            // the file may be left empty or partial.
+            // the file may be left empty or partial, and the exception reaches the caller.
             var sw = new StreamWriter(fileName);
             try
             {
@@ -34,14 +34,14 @@ namespace AppService.Helper
                 settings.NullValueHandling = NullValueHandling.Ignore;
                 var writeJson = new JsonTextWriter(sw);
                 settings.Serialize(writeJson, obj);
-                // Closing the writer flushes the JSON to disk. Any exception is swallowed, so the
-                // caller gets no signal that the write failed.
+                // Closing the writer flushes the JSON to disk.
                 writeJson.Close();
                 sw.Close();
             }
             catch (Exception ex)
             {
                 var str = ex.Message.ToString();
+                throw;
             }
             finally
             {

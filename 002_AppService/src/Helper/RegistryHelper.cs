@@ -19,14 +19,16 @@ namespace AppService.Helper
             string registData = "";
             try
             {
-                // Opens the key with write access just to read it, so a read-only key under
-                // LocalMachine yields an empty string.
-                RegistryKey Key = root.OpenSubKey(subkey, true);
-                if (Key != null)
+                // Opens the key read-only, so a key under LocalMachine can be read without admin
+                // rights.
+                using (RegistryKey Key = root.OpenSubKey(subkey, false))
                 {
-                    // A missing value makes GetValue return null; the ToString failure is caught,
-                    // so the result is empty.
-                    registData = Key.GetValue(name).ToString();
+                    if (Key != null)
+                    {
+                        // A missing value makes GetValue return null; the ToString failure is caught,
+                        // so the result is empty.
+                        registData = Key.GetValue(name).ToString();
+                    }
                 }
             }
             catch (Exception)
@@ -45,9 +47,11 @@ namespace AppService.Helper
 
         public static void SetRegistryData(RegistryKey root, string subkey, string name, string value)
         {
-            // CreateSubKey also opens an existing key; the handle is never disposed.
-            RegistryKey Key = root.CreateSubKey(subkey);
-            Key.SetValue(name, value);
+            // CreateSubKey also opens an existing key.
+            using (RegistryKey Key = root.CreateSubKey(subkey))
+            {
+                Key.SetValue(name, value);
+            }
         }
 
         /// 删除注册表键值
@@ -58,16 +62,20 @@ namespace AppService.Helper
 
         public static void DeleteRegist(RegistryKey root, string subkey, string name)
         {
-            RegistryKey Key = root.OpenSubKey(subkey, true);
-            // A missing subkey leaves Key null, which throws here.
-            string[] subkeyNames = Key.GetSubKeyNames();
-            for (int i = 0; i < subkeyNames.Length; i++)
+            using (RegistryKey Key = root.OpenSubKey(subkey, true))
             {
-                // Compares the name against subkey names, not value names, and deletes the whole
-                // subtree.
-                if (subkeyNames[i] == name)
+                // A missing subkey leaves Key null, and there is nothing to delete.
+                if (Key == null)
+                    return;
+                string[] subkeyNames = Key.GetSubKeyNames();
+                for (int i = 0; i < subkeyNames.Length; i++)
                 {
-                    Key.DeleteSubKeyTree(name);
+                    // Compares the name against subkey names, not value names, and deletes the whole
+                    // subtree.
+                    if (subkeyNames[i] == name)
+                    {
+                        Key.DeleteSubKeyTree(name);
+                    }
                 }
             }
         }
@@ -82,16 +90,18 @@ namespace AppService.Helper
         public static bool IsRegistryExist(RegistryKey root, string subkey, string name)
         {
             bool isExist = false;
-            RegistryKey Key = root.OpenSubKey(subkey, true);
-            if (Key != null)
+            using (RegistryKey Key = root.OpenSubKey(subkey, false))
             {
-                string[] subkeyNames = Key.GetSubKeyNames();
-                for (int i = 0; i < subkeyNames.Length; i++)
+                if (Key != null)
                 {
-                    // The comparison is case-sensitive, while registry key names are not.
-                    if (subkeyNames[i] == name)
+                    string[] subkeyNames = Key.GetSubKeyNames();
+                    for (int i = 0; i < subkeyNames.Length; i++)
                     {
-                        isExist = true;
+                        // The comparison is case-sensitive, while registry key names are not.
+                        if (subkeyNames[i] == name)
+                        {
+                            isExist = true;
+                        }
                     }
                 }
             }

@@ -97,8 +97,8 @@ namespace AppService.Helper
         public static bool IsStoreITunesExist(out string iTunesComponentPath)
         {
             iTunesComponentPath = string.Empty;
-            // ProgramW6432 is used on both branches, so the Bonjour path is the same whatever the
-            // OS bitness.
+            // A 64-bit OS gives the 64-bit Program Files folder in ProgramW6432; a 32-bit OS has
+            // only PROGRAMFILES.
             string programFiles = Environment.GetEnvironmentVariable("ProgramW6432");
             if (Environment.Is64BitOperatingSystem)
             {
@@ -106,7 +106,7 @@ namespace AppService.Helper
             }
             else
             {
-                iTunesComponentPath = programFiles + @"\Bonjour\mDNSResponder.exe";
+                iTunesComponentPath = Environment.GetEnvironmentVariable("PROGRAMFILES") + @"\Bonjour\mDNSResponder.exe";
             }
             if (!File.Exists(iTunesComponentPath))
             {

@@ -145,7 +145,7 @@ namespace AppService.Helper.Network
             bool status = false;
             do
             {
-                // A new Ping is created for each try and is not disposed here.
+                // A new Ping is created for each try and disposed after it.
                 Ping ping = Ping_Ctor();
                 try
                 {
@@ -158,6 +158,10 @@ namespace AppService.Helper.Network
                 catch
                 {
                     status = false;
+                }
+                finally
+                {
+                    ping.Dispose();
                 }
                 i++;
             }
