@@ -59,6 +59,14 @@ namespace AppService
             get { return filePath; }
         }
 
+        /// <summary>
+        /// The folder the installer is unpacked into: its path without the extension.
+        /// </summary>
+        private string InstallFolder
+        {
+            get { return Path.Combine(Path.GetDirectoryName(filePath), Path.GetFileNameWithoutExtension(filePath)); }
+        }
+
         public event iTunesInstallStartEventHandler iTunesInstallStartEvent;
 
         public event iTunesInstallProgressingEventHandler iTunesInstallProgressingEvent;
@@ -156,8 +164,7 @@ namespace AppService
             {
                 // The install target is the installer path without its extension. With the default
                 // path that is the temp "iTunes\iTunes64Setup" folder.
-                var installFile = Path.Combine(Path.GetDirectoryName(filePath), Path.GetFileNameWithoutExtension(filePath));
-                code = dll.InstallItunes(filePath, installFile);
+                code = dll.InstallItunes(filePath, InstallFolder);
                 if (code == 0)
                 {
                     isInstalled = true;
@@ -301,12 +308,14 @@ namespace AppService
             // The default temp folder is deleted whole. A path given to Start may share its folder
             // with other files, so there only the installer and the folder it was unpacked into
             // are deleted. Failures are ignored so that completion still stands.
-            var folderPath = filePath == tempFilePath ? Path.GetDirectoryName(filePath)
-                : Path.Combine(Path.GetDirectoryName(filePath), Path.GetFileNameWithoutExtension(filePath));
+            var folderPath = Path.GetDirectoryName(filePath);
             try
             {
                 if (filePath != tempFilePath)
+                {
                     File.Delete(filePath);
+                    folderPath = InstallFolder;
+                }
                 if (Directory.Exists(folderPath))
                 {
                     Directory.Delete(folderPath, true);
