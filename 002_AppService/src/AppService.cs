@@ -189,10 +189,14 @@ namespace AppService
             }
             CrashReporter.Email = email;
 
-            LoggerService.WriteLog(string.Format("[{0}] Trial : {1}, CPU : {2}, 64-bit OS : {3}, Language : {4}, CLR : {5}, iTunes version{6}", 
-                Assembly.GetEntryAssembly().GetName().Version, user.RegisterResult == RegisterResult.Trial, new ManagementObjectSearcher("select * from Win32_Processor").Get().Cast<ManagementObject>().Select(show => show.GetPropertyValue("Name")).FirstOrDefault(),
-                System.Environment.Is64BitOperatingSystem, CultureInfo.InstalledUICulture.Name, Environment.Version,
-                Helper.iTunesHelper.GetiTunesVersion()), ex);
+            using (var processorSearcher = new ManagementObjectSearcher("select * from Win32_Processor"))
+            using (var processors = processorSearcher.Get())
+            {
+                LoggerService.WriteLog(string.Format("[{0}] Trial : {1}, CPU : {2}, 64-bit OS : {3}, Language : {4}, CLR : {5}, iTunes version{6}", 
+                    Assembly.GetEntryAssembly().GetName().Version, user.RegisterResult == RegisterResult.Trial, processors.Cast<ManagementObject>().Select(show => show.GetPropertyValue("Name")).FirstOrDefault(),
+                    System.Environment.Is64BitOperatingSystem, CultureInfo.InstalledUICulture.Name, Environment.Version,
+                    Helper.iTunesHelper.GetiTunesVersion()), ex);
+            }
 
             //附加檔案
             List<string> additionalFiles = new List<string>();

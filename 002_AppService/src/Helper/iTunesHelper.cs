@@ -176,12 +176,20 @@ namespace AppService.Helper
             // The match is an exact, case-sensitive compare against the service key name, not the
             // display name.
             ServiceController[] services = ServiceController.GetServices();
-            for (int i = 0; i < services.Length; i++)
-            {                
-                if (services[i].ServiceName == serviceName)
-                {               
-                    return true;
+            try
+            {
+                for (int i = 0; i < services.Length; i++)
+                {                
+                    if (services[i].ServiceName == serviceName)
+                    {               
+                        return true;
+                    }
                 }
+            }
+            finally
+            {
+                foreach (ServiceController service in services)
+                    service.Dispose();
             }
             return false;
         }
@@ -202,20 +210,22 @@ namespace AppService.Helper
             ret = 0;//默认服务启动成功
             try
             {
-                ServiceController service = new ServiceController(serviceName);
-                if (ServiceControllerStatus.Running != service.Status)
+                using (ServiceController service = new ServiceController(serviceName))
                 {
-                    if (ServiceControllerStatus.Stopped == service.Status)
+                    if (ServiceControllerStatus.Running != service.Status)
                     {
-                        service.Start();//启动已停止的服务
-                    }
-                    else if (ServiceControllerStatus.Paused == service.Status)
-                    {
-                        service.Start();//启动已暂停的服务
-                    }
-                    else
-                    {
-                        ret = -2;
+                        if (ServiceControllerStatus.Stopped == service.Status)
+                        {
+                            service.Start();//启动已停止的服务
+                        }
+                        else if (ServiceControllerStatus.Paused == service.Status)
+                        {
+                            service.Start();//启动已暂停的服务
+                        }
+                        else
+                        {
+                            ret = -2;
+                        }
                     }
                 }
             }
@@ -235,7 +245,10 @@ namespace AppService.Helper
         public static ServiceControllerStatus GetServiceState(string name)
         {
             // This throws if the service does not exist, so callers check IsServiceExisted first.
-            return new ServiceController(name).Status;
+            using (ServiceController service = new ServiceController(name))
+            {
+                return service.Status;
+            }
         }
 
         /// <summary>
