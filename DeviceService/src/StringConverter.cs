@@ -4,7 +4,7 @@ using System.Text;
  
 	unsafe class StringConverter
 	{
-		public static unsafe string ToCSharpString(std.cj* src)
+		public static unsafe string ToCSharpString(std.wstring* src)
 		{
 			char* ptr = (char*)src;
 			// When the 32-bit value at byte offset 20 is above 7, the first field holds the
@@ -15,51 +15,51 @@ using System.Text;
 			}
 			return new string(ptr);
 		}
-		public static unsafe string ToCSharpString(std.ci* src, UInt32 codePage)
+		public static unsafe string ToCSharpString(std.@string* src, UInt32 codePage)
 		{
-			UInt32 id = *(uint*)((byte*)src + 16);
+			UInt32 length = *(uint*)((byte*)src + 16);
 			// A zero length returns an empty string without reading the source.
-			if (id == 0u)
+			if (length == 0u)
 			{
 				return "";
 			}
-			int num= Convert.ToInt32(id);
-			byte[] buff = new byte[num];
+			int count = Convert.ToInt32(length);
+			byte[] buff = new byte[count];
 			int pos = 0;
-			if(0 < num)
+			if(0 < count)
 			{
-			 std.ci* ptmp= (std.ci*)((byte*)src + 0x14);
+			 uint* capacity = (uint*)((byte*)src + 0x14);
 			 byte* pbyte = null;
 			 do
 			 {
 				// The storage location is checked again for every byte, using the value at offset
 				// 0x14 against 0xF.
 				pbyte = (byte*)src;
-				if (*(uint*)ptmp > 0xFu)
+				if (*capacity > 0xFu)
 				{
 					pbyte = (byte*)*(int*)src;
 				}
 				buff[pos] = *(pbyte+pos);
 				pos++;
-			 }while(pos<num);
+			 }while(pos<count);
 		  }
-			string stmp = "";
+			string result = "";
 			// Only code pages 0 (ASCII), 65000 (UTF-7) and 65001 (UTF-8) are supported. For
 			// example, 936 throws.
 			switch (codePage)
 			{
 				case 0:
-					stmp = Encoding.ASCII.GetString(buff);
+					result = Encoding.ASCII.GetString(buff);
 					break;
 				case 65000:
-					stmp = Encoding.UTF7.GetString(buff);
+					result = Encoding.UTF7.GetString(buff);
 					break;
 				case 65001:
-					stmp = Encoding.UTF8.GetString(buff);
+					result = Encoding.UTF8.GetString(buff);
 					break;
 				default:
 					throw new Exception("编码转换未实现");
 			}
-			return stmp;
+			return result;
 		}
 	}

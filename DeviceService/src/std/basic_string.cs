@@ -5,15 +5,15 @@ namespace std
     /// and the capacity at byte 20.
     /// </summary>
     [System.Runtime.CompilerServices.NativeCppClass, System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=24)]
-    internal struct ci
+    internal struct @string
     {
     }
 
     /// <summary>
-    /// The native wide string, laid out like ci.
+    /// The native wide string, laid out like string.
     /// </summary>
     [System.Runtime.CompilerServices.NativeCppClass, System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=24)]
-    internal struct cj
+    internal struct wstring
     {
     }
 }
