@@ -33,31 +33,31 @@ namespace AppService.Helper.Network
                 // runs the status check a single time.
                 if (m_evStatus == null)
                 {
-                    NetworkChange_NetworkAvailabilityChanged(new
+                    NetworkChange_AddNetworkAvailabilityChanged(new
                                             NetworkAvailabilityChangedEventHandler(_AvailabilityChangedCallback));
 
-                    NetworkChange_NetworkAddressChanged(new 
+                    NetworkChange_AddNetworkAddressChanged(new 
                                             NetworkAddressChangedEventHandler(_AddressChangedCallback));       
                 }            
                 
                 // Combining after the hook means a handler added here receives every change from
                 // now on.
-                m_evStatus = (NetworkStatusChangedHandler)(NetworkStatusChangedHandler_Combine(m_evStatus, value));
+                m_evStatus = (NetworkStatusChangedHandler)Delegate_Combine(m_evStatus, value);
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             remove
             {
-                m_evStatus = (NetworkStatusChangedHandler)(NetworkStatusChangedHandler_Remove(m_evStatus, value));
+                m_evStatus = (NetworkStatusChangedHandler)Delegate_Remove(m_evStatus, value);
                 // When the last subscriber leaves, the system handlers are unhooked so nothing
                 // keeps checking the network with no one listening.
                 if (m_evStatus == null)
                 {
                     // Removal works with a new delegate because delegates to the same static
                     // method compare equal.
-                    NetworkStatusChangedHandler_NetworkAvailabilityChanged(new
+                    NetworkChange_RemoveNetworkAvailabilityChanged(new
                                     NetworkAvailabilityChangedEventHandler(_AvailabilityChangedCallback));
                     
-                    NetworkStatusChangedHandler_NetworkAddressChanged(new
+                    NetworkChange_RemoveNetworkAddressChanged(new
                                                                       NetworkAddressChangedEventHandler(_AddressChangedCallback));                     
                 }             
             }
@@ -77,7 +77,7 @@ namespace AppService.Helper.Network
         {
             // A quick system-wide check comes first so that the adapter scan is skipped when no
             // interface is available at all.
-            if (NetworkStatus_GetIsNetworkAvailable())
+            if (NetworkInterface_GetIsNetworkAvailable())
             {
                 NetworkInterface[] adapters = NetworkInterface_GetAllNetworkInterfaces();
 
@@ -169,37 +169,37 @@ namespace AppService.Helper.Network
             return status;
         }
 
-        internal static void NetworkChange_NetworkAvailabilityChanged(NetworkAvailabilityChangedEventHandler handler)
+        internal static void NetworkChange_AddNetworkAvailabilityChanged(NetworkAvailabilityChangedEventHandler handler)
         {
             NetworkChange.NetworkAvailabilityChanged += handler;
         }
 
-        internal static void NetworkChange_NetworkAddressChanged(NetworkAddressChangedEventHandler handler)
+        internal static void NetworkChange_AddNetworkAddressChanged(NetworkAddressChangedEventHandler handler)
         {
             NetworkChange.NetworkAddressChanged += handler;
         }
 
-        internal static Delegate NetworkStatusChangedHandler_Combine(Delegate a, Delegate b)
+        internal static Delegate Delegate_Combine(Delegate a, Delegate b)
         {
             return Delegate.Combine(a, b);
         }
 
-        internal static Delegate NetworkStatusChangedHandler_Remove(Delegate source, Delegate value)
+        internal static Delegate Delegate_Remove(Delegate source, Delegate value)
         {
             return Delegate.Remove(source, value);
         }
 
-        internal static void NetworkStatusChangedHandler_NetworkAvailabilityChanged(NetworkAvailabilityChangedEventHandler handler)
+        internal static void NetworkChange_RemoveNetworkAvailabilityChanged(NetworkAvailabilityChangedEventHandler handler)
         {
             NetworkChange.NetworkAvailabilityChanged -= handler;
         }
 
-        internal static void NetworkStatusChangedHandler_NetworkAddressChanged(NetworkAddressChangedEventHandler handler)
+        internal static void NetworkChange_RemoveNetworkAddressChanged(NetworkAddressChangedEventHandler handler)
         {
             NetworkChange.NetworkAddressChanged -= handler;
         }
 
-        internal static bool NetworkStatus_GetIsNetworkAvailable()
+        internal static bool NetworkInterface_GetIsNetworkAvailable()
         {
             return NetworkInterface.GetIsNetworkAvailable();
         }
