@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using System;
 using System.IO;
 
 
@@ -24,24 +23,19 @@ namespace AppService.Helper
             try
             {
                 //过滤空对象
-                var settings = new JsonSerializer();
+                var serializer = new JsonSerializer();
 
                 // Dates are written as JavaScript Date constructors rather than ISO strings.
                 // Readers must add the same converter to parse them back.
-                settings.Converters.Add(new JavaScriptDateTimeConverter());
+                serializer.Converters.Add(new JavaScriptDateTimeConverter());
                 // Null members are left out of the file, so on reading they keep their type's
                 // default values.
-                settings.NullValueHandling = NullValueHandling.Ignore;
+                serializer.NullValueHandling = NullValueHandling.Ignore;
                 var writeJson = new JsonTextWriter(sw);
-                settings.Serialize(writeJson, obj);
+                serializer.Serialize(writeJson, obj);
                 // Closing the writer flushes the JSON to disk.
                 writeJson.Close();
                 sw.Close();
-            }
-            catch (Exception ex)
-            {
-                var str = ex.Message.ToString();
-                throw;
             }
             finally
             {
@@ -63,13 +57,12 @@ namespace AppService.Helper
             using (stream)
             {
                 //过滤空对象
-                var settings = new JsonSerializer();
+                var serializer = new JsonSerializer();
 
-                settings.Converters.Add(new JavaScriptDateTimeConverter());
-                settings.NullValueHandling = NullValueHandling.Ignore;
+                serializer.Converters.Add(new JavaScriptDateTimeConverter());
+                serializer.NullValueHandling = NullValueHandling.Ignore;
                 var reader = new JsonTextReader(stream);
-                var obj = settings.Deserialize<T>(reader);
-                return obj;
+                return serializer.Deserialize<T>(reader);
             }
         }
 
@@ -85,15 +78,14 @@ namespace AppService.Helper
             StreamReader sr = new StreamReader(stream);
             using (sr)
             {
-                var settings = new JsonSerializer();
+                var serializer = new JsonSerializer();
 
-                settings.Converters.Add(new JavaScriptDateTimeConverter());
+                serializer.Converters.Add(new JavaScriptDateTimeConverter());
                 // Unlike the other overloads, this one includes nulls. For deserialization, this
                 // means explicit JSON nulls are assigned to members.
-                settings.NullValueHandling = NullValueHandling.Include;
+                serializer.NullValueHandling = NullValueHandling.Include;
                 var reader = new JsonTextReader(sr);
-                var obj = settings.Deserialize<T>(reader);
-                return obj;
+                return serializer.Deserialize<T>(reader);
             }
         }
 
@@ -108,13 +100,12 @@ namespace AppService.Helper
             using (StreamReader stream = new StreamReader(fileName))
             {
                 //过滤空对象
-                var settings = new JsonSerializer();
+                var serializer = new JsonSerializer();
 
-                settings.Converters.Add(new JavaScriptDateTimeConverter());
-                settings.NullValueHandling = NullValueHandling.Ignore;
+                serializer.Converters.Add(new JavaScriptDateTimeConverter());
+                serializer.NullValueHandling = NullValueHandling.Ignore;
                 var reader = new JsonTextReader(stream);
-                var obj = settings.Deserialize<T>(reader);
-                return obj;
+                return serializer.Deserialize<T>(reader);
             }
         }
     }
