@@ -80,8 +80,7 @@ namespace AppService
 
         public string GetLinkString(string site, string languageName, LinkType linkType)
         {
-            string language = languageName;
-            int pid = GetPid(site, language);
+            int pid = GetPid(site, languageName);
 
             // The pid is inserted only where the base link contains a {0} placeholder. Every link
             // type has an entry in baseLinks.

@@ -252,7 +252,7 @@ namespace AppService
         void Dll_ProgressChangedEvent(long downloadBytesSofar, long downloadTotalBytes)
         {
             // iTunes下载：0~40%
-            progressMax = 1d * downloadBytesSofar / downloadTotalBytes * 1d * 0.4;
+            progressMax = 1d * downloadBytesSofar / downloadTotalBytes * 0.4;
             // The download fills 0 to 40% of the overall bar. For example, 50 MB of 200 MB gives
             // 0.25 × 0.4 = 0.1.
             iTunesInstallProgressingEvent?.Invoke(this, new InstallProgressingEventArgs() { Message = "", Progress = progressMax });

@@ -29,9 +29,8 @@ namespace AppService.Helper
         public static long GetSpecifyDirectoryFreeSpace(string path)
         {
             //获取指定路径的盘符  
-            string str = Path.GetPathRoot(path);
             // A relative path has an empty root and therefore yields 0.
-            return GetHardDiskFreeSpace(str);
+            return GetHardDiskFreeSpace(Path.GetPathRoot(path));
         }
 
         /// 获取本机硬盘剩余空间最多的盘  

@@ -57,14 +57,9 @@ namespace AppService.Helper
         public static bool IsIPhoneXS_MAX_XR(string productId)
         {
             // Matches exactly these three ids and is case-sensitive.
-            return
-            (
-                productId == "i412"
+            return productId == "i412"
                 || productId == "i416"
-                || productId == "i417"
-            )
-                ? true
-                : false;
+                || productId == "i417";
         }
 
         /// 机型产品号转换成机型名称

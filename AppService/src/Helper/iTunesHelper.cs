@@ -129,8 +129,7 @@ namespace AppService.Helper
                 var fvi = FileVersionInfo.GetVersionInfo(path);
                 // The version is built from the numeric file version fields, not from the
                 // ProductVersion string.
-                var iTunesVersion = new Version(fvi.FileMajorPart, fvi.FileMinorPart, fvi.FileBuildPart, fvi.FilePrivatePart);               
-                return iTunesVersion;
+                return new Version(fvi.FileMajorPart, fvi.FileMinorPart, fvi.FileBuildPart, fvi.FilePrivatePart);
             }
             return null;            
         }
@@ -146,8 +145,7 @@ namespace AppService.Helper
             {
                 LoggerService.WriteLog("获取iTunes版本file"+path);
                 var fvi = FileVersionInfo.GetVersionInfo(path);
-                var iTunesVersion = new Version(fvi.FileMajorPart, fvi.FileMinorPart, fvi.FileBuildPart, fvi.FilePrivatePart);
-                return iTunesVersion;
+                return new Version(fvi.FileMajorPart, fvi.FileMinorPart, fvi.FileBuildPart, fvi.FilePrivatePart);
             }
             return null;
         }
