@@ -35,15 +35,15 @@ namespace AppService
 
         public string Name { get; protected set; }
 
-        public AppConfig(string v, string vn, string pid, string stid, string vid, string bt, string n)
+        public AppConfig(string version, string versionName, string productID, string siteID, string versionID, string buildTime, string name)
         {
-            Version = v;
-            VersionName = vn;
-            SiteID = stid;
-            ProductID = pid;
-            VersionID = vid;
-            BuildTime = bt;
-            Name = n;
+            Version = version;
+            VersionName = versionName;
+            SiteID = siteID;
+            ProductID = productID;
+            VersionID = versionID;
+            BuildTime = buildTime;
+            Name = name;
         }
     }
 
@@ -85,10 +85,10 @@ namespace AppService
             return "";
         }
 
-        private void InitLanguage(string s)
+        private void InitLanguage(string regPath)
         {
             mLanguageService = this.GetLanguageService();
-            mLanguageService.Init(mLanguagePath, s);
+            mLanguageService.Init(mLanguagePath, regPath);
         }
 
         private void InitAppConfig()
@@ -160,7 +160,7 @@ namespace AppService
             // attached files below are set up without waiting for the dialog to close.
             DispatcherHelper.CheckBeginInvokeOnUI(() =>
             {
-                var result = OkMessageDialog2.FailedShowMessage(
+                OkMessageDialog2.FailedShowMessage(
                     String.Format(languageService.GetString("CrashReporter_Message"), mAppConfig?.Name),
                     mAppConfig?.Name);
             });
@@ -175,8 +175,7 @@ namespace AppService
 
             // The failing method's name goes in as the user description, so reports can be grouped
             // by where they broke.
-            String method = ex.TargetSite.Name;
-            CrashReporter.UserDescription = method;
+            CrashReporter.UserDescription = ex.TargetSite.Name;
 
             var user = GetRegisterService();
 
@@ -193,7 +192,7 @@ namespace AppService
             using (var processors = processorSearcher.Get())
             {
                 LoggerService.WriteLog(string.Format("[{0}] Trial : {1}, CPU : {2}, 64-bit OS : {3}, Language : {4}, CLR : {5}, iTunes version{6}", 
-                    Assembly.GetEntryAssembly().GetName().Version, user.RegisterResult == RegisterResult.Trial, processors.Cast<ManagementObject>().Select(show => show.GetPropertyValue("Name")).FirstOrDefault(),
+                    Assembly.GetEntryAssembly().GetName().Version, user.RegisterResult == RegisterResult.Trial, processors.Cast<ManagementObject>().Select(processor => processor.GetPropertyValue("Name")).FirstOrDefault(),
                     System.Environment.Is64BitOperatingSystem, CultureInfo.InstalledUICulture.Name, Environment.Version,
                     Helper.iTunesHelper.GetiTunesVersion()), ex);
             }
@@ -203,11 +202,10 @@ namespace AppService
             // Only files in the Linker folder under the app directory are attached, and only those
             // written in the last five minutes. A file last written at 10:00 is sent for a crash
             // at 10:04 but not for one at 10:06.
-            String linkerAssembly = AppDomain.CurrentDomain.BaseDirectory;
-            String linkerAssemblyPath = Path.Combine(linkerAssembly, "Linker");
-            if (Directory.Exists(linkerAssemblyPath))
+            String linkerFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Linker");
+            if (Directory.Exists(linkerFolder))
             {
-                String[] logFiles = Directory.GetFiles(linkerAssemblyPath);
+                String[] logFiles = Directory.GetFiles(linkerFolder);
                 for (int i = 0; i < logFiles.Length; i++)
                 {
                     String filepath = logFiles[i];
