@@ -98,22 +98,22 @@ namespace AppService
                     //Load all of the language value store in language file
                     IDictionaryEnumerator resourceTable = this._currentCulture.RD.GetEnumerator();
 
-                    DictionaryEntry item2 = new DictionaryEntry();
+                    DictionaryEntry resource = new DictionaryEntry();
 
                     while (resourceTable.MoveNext())
                     {
-                        item2 = (DictionaryEntry)resourceTable.Current;
+                        resource = (DictionaryEntry)resourceTable.Current;
 
                         // Remove resourceDictionary item if it already exists
-                        if (this._currentLanguageFile.Contains(item2.Key))
+                        if (this._currentLanguageFile.Contains(resource.Key))
                         {
                             // Keys that are already present are removed and then re-added, so the
                             // new language overwrites them. Keys that only the previous language
                             // defined are left in place.
-                            this._currentLanguageFile.Remove(item2.Key);
+                            this._currentLanguageFile.Remove(resource.Key);
                         }
 
-                        this._currentLanguageFile.Add(item2.Key, item2.Value);
+                        this._currentLanguageFile.Add(resource.Key, resource.Value);
                     }
 
                     this._currentLanguageFile.EndInit();
@@ -131,7 +131,7 @@ namespace AppService
                 if (language != null)
                 {
                     // Set the registry string for get the current language
-                    RegistryHelper.SetRegistryData(Microsoft.Win32.Registry.LocalMachine, System.IO.Path.Combine(this._rootPath, this._subPath), "Language", language.RD["InternalName"].ToString().ToLower());
+                    RegistryHelper.SetRegistryData(Microsoft.Win32.Registry.LocalMachine, System.IO.Path.Combine(this._rootPath, this._subPath), Global.RegistryConstants.KEY_LANGUAGE, language.RD[Global.LanguageConstants.LANGUAGE_DATA_KEY_INTERNAL_NAME].ToString().ToLower());
                 }
                 else
                 {
@@ -185,10 +185,7 @@ namespace AppService
             // ChangeLanguage call.
             this._subPath = regPath;
 
-            // This local list of all specific cultures hides the field of the same name. Inside
-            // this method, _cultures means the system list and this._cultures means the loaded
-            // languages.
-            var _cultures = CultureInfo.GetCultures(CultureTypes.SpecificCultures).ToList();
+            var specificCultures = CultureInfo.GetCultures(CultureTypes.SpecificCultures).ToList();
 
             // Check the language folder and files
             if (Directory.Exists(languageFolder))
@@ -227,7 +224,7 @@ namespace AppService
 
                         // A file is registered only when its culture name exactly matches a
                         // specific .NET culture name. Neutral names such as "en" are skipped.
-                        var foundCulture = _cultures.Find(x => x.Name == cultureName);
+                        var foundCulture = specificCultures.Find(x => x.Name == cultureName);
 
                         if (foundCulture != null)
                         {
