@@ -12,7 +12,7 @@ namespace AppService
     {
         private iTunesRepairWrapper dll;
         private string filePath = String.Empty;
-        private string downloadFileName = String.Empty;
+        private string lastInstallMessage = String.Empty;
         /// <summary>
         /// This is the default installer location, used when Start gets a null or empty path.
         /// </summary>
@@ -263,9 +263,9 @@ namespace AppService
             // Each new install message whose status has reached the counter moves the base
             // progress up one 10% step and restarts the sub-step. Repeats of the same message only
             // advance the sub-step.
-            if (counter <= status && downloadFileName != message)
+            if (counter <= status && lastInstallMessage != message)
             {
-                downloadFileName = message;
+                lastInstallMessage = message;
                 counter++;
                 progressMax += 0.1;
                 subProgress = 0;

@@ -38,7 +38,7 @@ namespace AppService.Helper
         {
             var hardDiskName = new List<string>();//盘符集合  
             var freeSpaceTemp = new List<long>();//空间容量集合  
-            string s = "";
+            string driveName = "";
             DriveInfo[] allDrives = DriveInfo.GetDrives();
             for (int i = 0; i < allDrives.Length; i++)
             {
@@ -105,7 +105,7 @@ namespace AppService.Helper
                     // Delete is outside the inner try, so failure here is rewrapped by the outer
                     // catch with only the message kept.
                     Directory.Delete(path);
-                    s = hardDiskName[i];
+                    driveName = hardDiskName[i];
                     break;
                 }
 
@@ -115,7 +115,7 @@ namespace AppService.Helper
                 throw new Exception("获取硬盘磁盘信息失败" + ex.Message);
             }
             // Empty when no drive qualifies or none is writable.
-            return s;
+            return driveName;
         }
 
         /// <summary>
